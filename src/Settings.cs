@@ -44,7 +44,6 @@ namespace JTToDocx
             // the flag set.
             INIFailure = true;
             // Check that the ini file exists
-            string test = AppDomain.CurrentDomain.BaseDirectory;
             if (File.Exists(Settings.iniName))
             {   // Retrieve settings from the ini file
                 this.RetrieveSettings();
@@ -95,7 +94,7 @@ namespace JTToDocx
 				{
 					viewJSDeps.Add(new Tuple<string, string>(
 						location, type
-					));;
+					));
 				}
                 currentDepends++;
             }
