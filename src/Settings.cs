@@ -22,7 +22,7 @@ namespace JTToDocx
 		private static string frameworkJSDependsSection = "Framework JS Depends";
         private static string viewerWebWorkerJSDependsSection = "Viewer Web Worker JS Depends";
 		private static string cssDependsSection = "CSS Depends";
-		private static string otherDepends = "Depends";
+		private static string dependsINITag = "Depends";
         private static string typeINITag = "Type";
 
         private IList<Tuple<string, string>> viewerJSDepends = new List<Tuple<string, string>>();
@@ -72,7 +72,7 @@ namespace JTToDocx
         private void ReadDependencies()
         {
             //---------------- Viewer JS Depends
-            IList<Tuple<string,string>> viewJSDeps = new List<Tuple<string,string>>();
+            IList<Tuple<string,string>> depends = new List<Tuple<string,string>>();
             // Each section lists entries as Depends1, Depends2, ... and reading stops at the first
             // missing or empty number. With Depends1, Depends2 and Depends4, only the first two
             // are loaded.
@@ -82,7 +82,7 @@ namespace JTToDocx
 
             while (readDepends == true)
             {
-                location = ReadSetting(viewerJSDependsSection, (otherDepends + currentDepends.ToString()), optional: true);
+                location = ReadSetting(viewerJSDependsSection, (dependsINITag + currentDepends.ToString()), optional: true);
                 if (location == string.Empty)
                 {
                     readDepends = false;
@@ -92,7 +92,7 @@ namespace JTToDocx
 				string type = ReadSetting(viewerJSDependsSection, (typeINITag + currentDepends.ToString()), optional: true);
 				if (!string.IsNullOrEmpty(location))
 				{
-					viewJSDeps.Add(new Tuple<string, string>(
+					depends.Add(new Tuple<string, string>(
 						location, type
 					));
 				}
@@ -100,15 +100,15 @@ namespace JTToDocx
             }
             // Each list is replaced as a whole rather than appended to, so a repeated read does
             // not duplicate entries.
-            viewerJSDepends = viewJSDeps;
+            viewerJSDepends = depends;
 
             //---------------- Framework JS Depends
             readDepends = true;
             currentDepends = 1;
-            viewJSDeps = new List<Tuple<string,string>>();
+            depends = new List<Tuple<string,string>>();
             while (readDepends == true)
             {
-                location = ReadSetting(frameworkJSDependsSection, (otherDepends + currentDepends.ToString()), optional: true);
+                location = ReadSetting(frameworkJSDependsSection, (dependsINITag + currentDepends.ToString()), optional: true);
                 // Unlike the viewer section, these sections have no Type entries, so the second
                 // item is always "".
                 if (location == string.Empty)
@@ -117,49 +117,49 @@ namespace JTToDocx
                 }
                 else
                 {
-                    viewJSDeps.Add(new Tuple<string,string>(location, ""));
+                    depends.Add(new Tuple<string,string>(location, ""));
                 }
                 currentDepends++;
             }
-            frameworkJSDepends = viewJSDeps;
+            frameworkJSDepends = depends;
 
             //---------------- Viewer Web Worker JS Depends
-            viewJSDeps = new List<Tuple<string,string>>();
+            depends = new List<Tuple<string,string>>();
             readDepends = true;
             currentDepends = 1;
             while (readDepends == true)
             {
-                location = ReadSetting(viewerWebWorkerJSDependsSection, (otherDepends + currentDepends.ToString()), optional: true);
+                location = ReadSetting(viewerWebWorkerJSDependsSection, (dependsINITag + currentDepends.ToString()), optional: true);
                 if (location == string.Empty)
                 {
                     readDepends = false;
                 }
                 else
                 {
-                    viewJSDeps.Add(new Tuple<string, string>(location, ""));
+                    depends.Add(new Tuple<string, string>(location, ""));
                 }
                 currentDepends++;
             }
-            viewerWebWorkerJSDepends = viewJSDeps;
+            viewerWebWorkerJSDepends = depends;
 
             //---------------- CSS Depends
             readDepends = true;
             currentDepends = 1;
-            viewJSDeps = new List<Tuple<string,string>>();
+            depends = new List<Tuple<string,string>>();
             while (readDepends == true)
             {
-                location = ReadSetting(cssDependsSection, (otherDepends + currentDepends.ToString()), optional: true);
+                location = ReadSetting(cssDependsSection, (dependsINITag + currentDepends.ToString()), optional: true);
                 if (location == string.Empty)
                 {
                     readDepends = false;
                 }
                 else
                 {
-                    viewJSDeps.Add(new Tuple<string,string>(location,""));
+                    depends.Add(new Tuple<string,string>(location,""));
                 }
                 currentDepends++;
             }
-            CSSDepends = viewJSDeps;
+            CSSDepends = depends;
         }
         /// <summary>
         /// Reads one entry, returning an empty string when it is missing. A required entry that is
